@@ -67,8 +67,7 @@ namespace Sage.Business.Reporting
 
         public bool HasReportElements(string app)
         {
-            // Always reports true without querying the database.
-            return true;
+            return GetReportElementsInDataTable(app).Rows.Count > 0;
         }
 
         #endregion

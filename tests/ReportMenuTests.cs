@@ -134,6 +134,17 @@ namespace Sage.Business.Reporting.Tests
         }
 
         [Fact]
+        public void HasReportElementsOnlyWithRows()
+        {
+            string app = Clear("TH");
+            Assert.False(_provider.HasReportElements(app));
+
+            Add(app, "G", "A");
+
+            Assert.True(_provider.HasReportElements(app));
+        }
+
+        [Fact]
         public void CollectionDropsNullsAndFindsByActivityAndGroup()
         {
             SQLReportInfo a = new SQLReportInfo("1", "a.rpt", "G1", "A", "act1");
