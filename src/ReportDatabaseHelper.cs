@@ -175,6 +175,15 @@ namespace Sage.Business.Reporting
             int oldOrder = ReportMenuDB.GetGroupOrder(origRow);
             string newPath = ReportMenuDB.GetGroupPath(row);
 
+            // Closing the old gap first matters: the original row still holds its old order, so it
+            // is not shifted along with the rest of its former group.
+            if (type == UpdateType.Move || oldPath != newPath)
+            {
+                // Closes the gap left behind by moving later rows down one: removing order 2 turns
+                // 3 and 4 into 2 and 3.
+                AdjustGroupOrder(table, oldPath, (oldOrder + 1), -1);
+            }
+
             switch (type)
             {
                 case UpdateType.Modify:
@@ -194,16 +203,8 @@ namespace Sage.Business.Reporting
                     break;
             }
 
-            // Copying before closing the old gap matters: the original row now carries the new
-            // path and order, so it is not shifted along with the rest of its former group.
+            // The original row takes the new path and order last, over any shift above.
             ReportDatabaseHelper.CopyDataRow(row, origRow);
-
-            if (type == UpdateType.Move || oldPath != newPath)
-            {
-                // Closes the gap left behind by moving later rows down one: removing order 2 turns
-                // 3 and 4 into 2 and 3.
-                AdjustGroupOrder(table, oldPath, (oldOrder + 1), -1);
-            }
         }
 
         private static int GetRowCountOnGroupPath(DataTable table, string groupPath)

@@ -221,7 +221,7 @@ namespace Sage.Business.Reporting.Tests
         }
 
         [Fact]
-        public void MovePlacesTheEntryBeforeTheOneThatHeldTheOrder()
+        public void MovePlacesTheEntryAtTheWantedOrder()
         {
             string app = Clear("TV");
             Add(app, "G1", "A", "B", "C", "D");
@@ -239,6 +239,12 @@ namespace Sage.Business.Reporting.Tests
             ReportDatabaseHelper.UpdateReportMenuRow(row, UpdateType.Move);
 
             Assert.Equal("G1 0 D D.rpt, G1 1 B B.rpt, G1 2 C C.rpt, G2 0 A A.rpt, G2 1 E E.rpt", Menu(app));
+            row = Row(app, "D");
+            ReportMenuDB.SetGroupOrder(row, 2);
+
+            ReportDatabaseHelper.UpdateReportMenuRow(row, UpdateType.Move);
+
+            Assert.Equal("G1 0 B B.rpt, G1 1 C C.rpt, G1 2 D D.rpt, G2 0 A A.rpt, G2 1 E E.rpt", Menu(app));
         }
 
         [Fact]
