@@ -133,13 +133,13 @@ namespace Sage.Business.Reporting
             DataTable table = set.Tables[0];
 
             // add a new activity...
-            string tempName = string.Format(System.Globalization.CultureInfo.CurrentCulture, "Report {0}\\{1}", ReportMenuDB.GetGroupPath(row), ReportMenuDB.GetName(row));
+            string description = string.Format(System.Globalization.CultureInfo.CurrentCulture, "Report {0}\\{1}", ReportMenuDB.GetGroupPath(row), ReportMenuDB.GetName(row));
             ActivityServices actServices = new ActivityServices();
             string activityId = Guid.NewGuid().ToString();
             actServices.EntityService = service;
             actServices.NewActivity();
             actServices.CachedActivity.ActivityName = activityId;
-            actServices.CachedActivity.Description = tempName;
+            actServices.CachedActivity.Description = description;
             actServices.SaveActivity();
 
             // The table holds only this group's rows, so the count is the next free order: with
@@ -162,14 +162,14 @@ namespace Sage.Business.Reporting
 
             // The id is put in the filter as it stands, with no quotes doubled, because it is
             // numeric.
-            DataRow[] sr = table.Select(string.Format(System.Globalization.CultureInfo.CurrentCulture, "ReportMenuId='{0}'", ReportMenuDB.GetReportMenuId(row)));
+            DataRow[] matchingRows = table.Select(string.Format(System.Globalization.CultureInfo.CurrentCulture, "ReportMenuId='{0}'", ReportMenuDB.GetReportMenuId(row)));
             // The entry may have been removed since the caller read it, so the update fails rather
             // than touching nothing.
-            if (sr.Length <= 0)
+            if (matchingRows.Length <= 0)
             {
                 throw new DataException(string.Format(System.Globalization.CultureInfo.CurrentCulture, "Report {0} in with group path {1} is no longer in the database.", ReportMenuDB.GetName(row), ReportMenuDB.GetGroupPath(row)));
             }
-            DataRow origRow = sr[0];
+            DataRow origRow = matchingRows[0];
 
             string oldPath = ReportMenuDB.GetGroupPath(origRow);
             int oldOrder = ReportMenuDB.GetGroupOrder(origRow);
@@ -217,13 +217,13 @@ namespace Sage.Business.Reporting
         {
             DataTable table = set.Tables[0];
 
-            DataRow[] sr = table.Select(string.Format(System.Globalization.CultureInfo.CurrentCulture, "ReportMenuId='{0}'", ReportMenuDB.GetReportMenuId(row)));
+            DataRow[] matchingRows = table.Select(string.Format(System.Globalization.CultureInfo.CurrentCulture, "ReportMenuId='{0}'", ReportMenuDB.GetReportMenuId(row)));
             string group = ReportMenuDB.GetGroupPath(row);
-            if (sr.Length <= 0)
+            if (matchingRows.Length <= 0)
             {
                 throw new DataException(string.Format(System.Globalization.CultureInfo.CurrentCulture, "Report {0} in with group path {1} is no longer in the database.", ReportMenuDB.GetName(row), group));
             }
-            DataRow origRow = sr[0];
+            DataRow origRow = matchingRows[0];
             string activityId = ReportMenuDB.GetActivityId(origRow);
             int groupOrder = ReportMenuDB.GetGroupOrder(origRow);
 
@@ -236,22 +236,22 @@ namespace Sage.Business.Reporting
             // The menu row is saved before its activity is removed, inside the same transaction.
             service.UpdateEntity(set);
 
-            ActivityServices s = new ActivityServices();
-            s.EntityService = service;
-            s.GetActivityById(activityId);
-            s.DeleteActivity();
+            ActivityServices actServices = new ActivityServices();
+            actServices.EntityService = service;
+            actServices.GetActivityById(activityId);
+            actServices.DeleteActivity();
         }
 
         private static void AdjustGroupOrder(DataTable table, string groupPath, int startOrder, int changeValue)
         {
             // Only rows in the given group are shifted; other groups keep their orders.
             DataRow[] groupRows = table.Select(string.Format(System.Globalization.CultureInfo.CurrentCulture, "GroupPath='{0}'", EscapeFilterValue(groupPath)));
-            foreach (DataRow group in groupRows)
+            foreach (DataRow groupRow in groupRows)
             {
-                int groupOrder = ReportMenuDB.GetGroupOrder(group);
+                int groupOrder = ReportMenuDB.GetGroupOrder(groupRow);
                 if (groupOrder >= startOrder)
                 {
-                    ReportMenuDB.SetGroupOrder(group, groupOrder + changeValue);
+                    ReportMenuDB.SetGroupOrder(groupRow, groupOrder + changeValue);
                 }
             }
         }

@@ -30,7 +30,7 @@ namespace Sage.Business.Reporting
         }
 
         /// <summary>
-        /// Finds the SQLReportInfo by its Activty Id
+        /// Finds the SQLReportInfo by its Activity Id
         /// </summary>
         public IReportElementInfo Find(string activityId)
         {
