@@ -29,9 +29,7 @@ namespace Sage.Business.Reporting
                     string path = ReportMenuDB.GetFilePath(row);
                     string groupPath = ReportMenuDB.GetGroupPath(row);
                     string name = ReportMenuDB.GetName(row);
-                    // GetActivityId already returns a string; a null here would throw and end the
-                    // loop early.
-                    string actId = ReportMenuDB.GetActivityId(row).ToString();
+                    string actId = ReportMenuDB.GetActivityId(row);
                     string menuId = ReportMenuDB.GetReportMenuId(row).ToString();
 
                     info = new SQLReportInfo(menuId, path, groupPath, name, actId);
