@@ -14,7 +14,7 @@ using UpdateType = Sage.Business.Reporting.ReportDatabaseHelper.UpdateType;
 namespace Sage.Business.Reporting.Tests
 {
     /// <summary>
-    /// The jobs of the library against the company database; each test keeps to its own
+    /// The library's work against the company database; each test keeps to its own
     /// application code. One class, so the tests run one after another and share the working set
     /// safely.
     /// </summary>
@@ -82,7 +82,7 @@ namespace Sage.Business.Reporting.Tests
 
         #endregion
 
-        #region jobs
+        #region tests
 
         [Fact]
         public void GroupNamesRunFromOneToTen()
