@@ -7,7 +7,11 @@ if [ ! -x /usr/lib/postgresql/15/bin/postgres ]; then
     apt-get update
     DEBIAN_FRONTEND=noninteractive apt-get install -y postgresql
 fi
-pg_lsclusters -h | grep -q online || pg_ctlcluster 15 main start
+if ! pg_lsclusters -h | grep -q online; then
+    # The cluster is down, so a socket lock left here is stale and would stop the start.
+    rm -f /var/run/postgresql/.s.PGSQL.*.lock
+    pg_ctlcluster 15 main start
+fi
 as_postgres() { runuser -u postgres -- "$@"; }
 as_postgres psql -qc "ALTER ROLE postgres PASSWORD 'postgres'"
 as_postgres psql -tAc "SELECT 1 FROM pg_database WHERE datname = 'MyCompany'" | grep -q 1 || as_postgres createdb MyCompany
